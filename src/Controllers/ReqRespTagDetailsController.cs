@@ -1,0 +1,917 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using ReqRespTagDetails.DBConnection;
+using ReqRespTagDetails.Models;
+using ReqRespTagDetails.Models.XmlReq;
+using ReqRespTagDetails.Models.XmlResp;
+using ReqRespTagDetails.SendingFunctions;
+using ReqRespTagDetails.XmlFileProcess;
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Timers;
+using System.Web.Http;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Schema;
+using System.Xml.Serialization;
+
+namespace ReqRespTagDetails.Controllers
+{
+    /// <summary>
+    /// Web API creates a new controller per request, so every field below, including the timer and
+    /// obj1, exists once per request; only objlck2 is shared.
+    /// </summary>
+    public class ReqRespTagDetailsController : ApiController
+    {
+        /// <summary>
+        /// Built per instance, so every request starts its own timer that keeps firing every 10
+        /// seconds after the request ends.
+        /// </summary>
+        private System.Timers.Timer tmrConnection;
+
+        /// <summary>
+        /// Holds the JSON envelope built on success; stays null when the reply has no vehicle
+        /// details.
+        /// </summary>
+        JObject obj1 = null;
+
+        /// <summary>
+        /// Static so the lock in Writexmfile is shared by all controller instances, not only one
+        /// request.
+        /// </summary>
+        private static object objlck2 = new object();
+
+        CommonDBConnection commonDB = new CommonDBConnection();
+        LOGS.ClsMaintainLog objLogtrace = new LOGS.ClsMaintainLog();
+        SendReqRespTagDetails Objsend = new SendReqRespTagDetails();
+        /// <summary>
+        /// These settings are read from configuration each time a controller is built; a missing
+        /// key gives an empty string except TestMode, where ToUpper on null throws.
+        /// </summary>
+        private readonly string FileSavePath = Convert.ToString(ConfigurationManager.AppSettings["FileDirectoryPath"]);
+        private readonly string Certificatename = Convert.ToString(ConfigurationManager.AppSettings["SSLCertificateName"]);
+        private readonly string Specialchar = Convert.ToString(ConfigurationManager.AppSettings["SpecialCharList"]);
+        private readonly string LogTrace = Convert.ToString(ConfigurationManager.AppSettings["TestMode"]).ToUpper();
+        private readonly string SSLCertificatePath = Convert.ToString(ConfigurationManager.AppSettings["SSLCertificatePath"]);
+        public ReqRespTagDetailsController()
+        {
+            // Always true here, because the field is never set before the constructor runs.
+            if (tmrConnection == null)
+            {
+                tmrConnection = new System.Timers.Timer();
+                // Interval in milliseconds: 10000 fires every 10 seconds.
+                tmrConnection.Interval = 10000;
+                tmrConnection.Elapsed += new System.Timers.ElapsedEventHandler(tmrConnection_Elasped);
+                tmrConnection.Enabled = true;
+                tmrConnection.Start();
+            }
+        }
+        /// <summary>
+        /// Stops the timer while the handler runs so ticks cannot overlap, then restarts it in
+        /// finally even if the body throws.
+        /// </summary>
+        private void tmrConnection_Elasped(object sender, System.Timers.ElapsedEventArgs e)
+        {
+            tmrConnection.Enabled = false;
+            tmrConnection.Stop();
+            try
+            {
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                tmrConnection.Enabled = true;
+                tmrConnection.Start();
+            }
+        }
+
+        /// <summary>
+        /// The body is JSON deserialized into RequestEntity. The reply is always HTTP 200; on any
+        /// failure the body is an empty string and respCode/respReason only reach a DataSet that is
+        /// never returned.
+        /// </summary>
+        [HttpPost]
+        public HttpResponseMessage RequestTagDetails(HttpRequestMessage request)
+        {
+            HttpResponseMessage httpResponse = null;
+            string RequestData = string.Empty;
+            string jsonString = string.Empty;
+            string ResponseData = string.Empty;
+            string respCode = string.Empty;
+            string respReason = string.Empty;
+            string ReqVRN = string.Empty;
+            string json = "";
+            // Date parts are taken once, so the saved file paths use the day the request began
+            // even if it runs past midnight.
+            string Year = System.DateTime.Now.Year.ToString();
+            // "MMM" depends on the current culture, so the folder name changes with the server
+            // language, for example "Jan".
+            string Month = System.DateTime.Now.ToString("MMM");
+            string Date = System.DateTime.Now.Day.ToString();
+
+            RequestEntity reqEnt = new RequestEntity();
+
+            ReqTagDetails ReqObj = new ReqTagDetails();
+            RespTagDetails res = new RespTagDetails();
+            Head hd = new Head();
+            Txn txn = new Txn();
+            TxnVehicle txnV = new TxnVehicle();
+            ReqRespTagDetails.Models.XmlResp.RespTagDetails respTag = new ReqRespTagDetails.Models.XmlResp.RespTagDetails();
+            ReqRespDBModels check = new ReqRespDBModels();
+            RespErrorModels respcodereasonag = new RespErrorModels();
+            DataTable dt = new DataTable();
+            DataTable dtError = new DataTable();
+            DataSet ds = new DataSet();
+            DataTable dtReqResData = new DataTable();
+
+            try
+            {
+
+                // Tests the controller's Request property while the body is read from the
+                // parameter; both are normally the same message.
+                if (Request != null)
+                {
+                    var content = request.Content;
+                    Task<string> result = content.ReadAsStringAsync();
+                    // Blocks on the async read; a body of only whitespace passes the empty check
+                    // and fails in JSON parsing, landing in catch.
+                    RequestData = result.Result.ToString();
+
+
+                    if (!string.IsNullOrEmpty(RequestData))
+                    {
+                        reqEnt = getValuesFromJson(RequestData);
+                        // Fixed to "true", so the "ICD2.5 is not working" branch cannot run in
+                        // this method.
+                        string icd = "true";
+                        if (icd.ToLower() == "true")
+                        {
+                            DataSet dtRequestDetails = commonDB.Get_Xml_Data(reqEnt);
+                            // Tables[0] throws if Get_Xml_Data returns a DataSet with no tables;
+                            // that reaches the catch as a 500 code.
+                            if (dtRequestDetails.Tables[0].Rows.Count != 0)
+                            {
+                                // Only the first row is used; any further rows returned for the
+                                // same entity are ignored.
+                                dtReqResData = dtRequestDetails.Tables[0];
+                                if (dtReqResData != null && dtReqResData.Rows.Count > 0)
+                                {
+                                    hd.ver = Convert.ToString(dtReqResData.Rows[0]["H_VER"]);
+                                    // Header and transaction take the same TXN_TS value.
+                                    hd.ts = Convert.ToString(dtReqResData.Rows[0]["TXN_TS"]);
+                                    hd.orgId = Convert.ToString(dtReqResData.Rows[0]["ORG_ID"]);
+                                    hd.msgId = Convert.ToString(dtReqResData.Rows[0]["MDGID"]);
+                                    txn.id = Convert.ToString(dtReqResData.Rows[0]["TXN_ID"]);
+                                    txn.note = Convert.ToString(dtReqResData.Rows[0]["NOTE"]);
+                                    txn.refId = Convert.ToString(dtReqResData.Rows[0]["REFID"]);
+                                    txn.refUrl = Convert.ToString(dtReqResData.Rows[0]["REFURL"]);
+                                    txn.ts = Convert.ToString(dtReqResData.Rows[0]["TXN_TS"]);
+                                    txn.type = Convert.ToString(dtReqResData.Rows[0]["TYPE"]);
+                                    txn.orgTxnId = Convert.ToString(dtReqResData.Rows[0]["ORG_TXNID"]);
+                                    txnV.TID = Convert.ToString(dtReqResData.Rows[0]["TID"]);
+                                    txnV.vehicleRegNo = Convert.ToString(dtReqResData.Rows[0]["VEHICLEREGNO"]);
+                                    txnV.tagId = Convert.ToString(dtReqResData.Rows[0]["TAGID"]);
+
+
+                                }
+
+                                ReqObj.Head = hd;
+                                ReqObj.Txn = txn;
+                                // Vehicle must be set after Txn is attached, since it is assigned
+                                // through ReqObj.Txn.
+                                ReqObj.Txn.Vehicle = txnV;
+                                CreateXML createxml = new CreateXML();
+                                jsonString = createxml.CreatedXML(ReqObj);
+
+                                // The request XML goes out before any reply checks; if the reply
+                                // later fails them, the request has still been sent.
+                                ResponseData = Objsend.SendRequest(jsonString);
+
+
+
+                                // This parse runs before the empty check below: an empty or
+                                // malformed reply throws in ReadXml and reaches the catch, so the
+                                // "Response XML is null" branch is unreachable in practice.
+                                StringReader theReader = new StringReader(ResponseData);
+                                DataSet theDataSet = new DataSet();
+
+                                theDataSet.ReadXml(theReader);
+
+                                if (theDataSet != null)
+                                {
+                                    string Tagid_ = "";
+                                    string TagStatus_ = "";
+
+                                    string RegNumber_ = "";
+                                    string Tid = "";
+
+                                    string Code_ = "";
+                                    string Reason = "";
+
+                                    // Tables["Detail"] is null when the reply has no Detail
+                                    // element, which throws here and makes the request fail with a
+                                    // 500 code.
+                                    if (theDataSet.Tables["Detail"].Rows.Count > 0)
+                                    {
+                                        DataTable dtDetail = theDataSet.Tables["Detail"];
+
+                                        if (dtDetail.Rows.Count > 0)
+                                        {
+
+
+                                            for (int x = 0; x < dtDetail.Rows.Count; x++)
+                                            {
+                                                // Each Detail row is read as a name in column 0 and
+                                                // a value in column 1; unknown names are ignored and
+                                                // a repeated name keeps its last value.
+                                                string key = dtDetail.Rows[x][0].ToString();
+                                                string value = dtDetail.Rows[x][1].ToString();
+
+                                                switch (key)
+                                                {
+                                                    case "TAGID":
+                                                        Tagid_ = value;
+                                                        break;
+
+
+                                                    case "REGNUMBER":
+                                                        RegNumber_ = value;
+                                                        break;
+
+                                                    case "TID":
+                                                        Tid = value;
+                                                        break;
+
+                                                    case "TAGSTATUS":
+                                                        TagStatus_ = value;
+                                                        break;
+
+                                                    case "EXCCODE":
+                                                        Reason = value;
+                                                        break;
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+
+                                if (!string.IsNullOrEmpty(ResponseData))
+                                {
+                                    // Both checks always run; when both fail, the special
+                                    // character message wins over the signature message.
+                                    bool validateSpecialchar = ValidateValue(ResponseData);
+                                    bool istamper = VerifyXmlFile(ResponseData, Certificatename);
+
+                                    if (validateSpecialchar && istamper)
+                                    {
+
+                                        bool isValid;
+                                        string message;
+                                        // The schema result is computed but not used to decide
+                                        // anything, so a schema failure still continues to
+                                        // deserialization.
+                                        isValid = ValidateXML(ResponseData, out message);
+                                        bool isSchemaValid = true;
+
+                                        using (StringReader reader = new StringReader(ResponseData))
+                                        {
+                                            // Create an instance of the XmlSerializer specifying the type.
+                                            XmlSerializer serializer = new XmlSerializer(typeof(ReqRespTagDetails.Models.XmlResp.RespTagDetails));
+
+                                            // Use the Deserialize method to restore the object's state.
+                                            respTag = (ReqRespTagDetails.Models.XmlResp.RespTagDetails)serializer.Deserialize(reader);
+                                        }
+
+                                        // Example: root D:\logs, 5 March 2024 and msgId M1 give
+                                        // D:\logs\2024\Mar\5\M1Request.xml; no file is written
+                                        // here, only the path passed on.
+                                        string requestFile = FileSavePath + "\\" + Year + "\\" + Month + "\\" + Date + "\\" + hd.msgId + "Request.xml";
+                                        string responseFile = FileSavePath + "\\" + Year + "\\" + Month + "\\" + Date + "\\" + hd.msgId + "Response.xml";
+
+
+                                        // The exchange is stored before the response code is read,
+                                        // so a reply without Txn or Resp is saved and then throws
+                                        // below.
+                                        int result_ = commonDB.SaveRequestRespose(respTag, requestFile, responseFile);
+
+
+                                        // From here the partner's own code and result replace any
+                                        // earlier values.
+                                        respCode = respTag.Txn.Resp.RespCode;
+                                        respReason = respTag.Txn.Resp.Result;
+
+                                        if (respTag.Txn.Resp.Vehicle != null)
+                                        {
+                                            // json1 is not used further.
+                                            string json1 = JsonConvert.SerializeObject(respTag.Txn.Resp.Vehicle.VehicleDetails).ToString().Replace(@"\", "");
+
+                                            if (respTag.Txn.Resp.Vehicle != null)
+                                            {
+                                                if (respTag.Txn.Resp.Vehicle.VehicleDetails != null)
+                                                {
+                                                    JObject obj = new JObject
+                                                    {
+                                                        new JProperty("ResponseCode",respCode),
+                                                        new JProperty("Result",respReason),
+                                                    };
+                                                    JArray ar = new JArray();
+                                                    ar.Add(obj);
+                                                    obj1 = new JObject
+                                                    {
+                                                        new JProperty("Table1",ar),
+                                                        new JProperty("Table2",JsonConvert.SerializeObject(respTag.Txn.Resp.Vehicle.VehicleDetails))
+                                                    };
+
+                                                    // Table2 is added as a JSON string, so it arrives
+                                                    // quoted and escaped. Removing every backslash
+                                                    // unescapes it, the first Replace drops the opening
+                                                    // quote, and the last three characters lose their
+                                                    // quotes to drop the closing one. Any backslash in a
+                                                    // data value is also lost, and the fix-up assumes
+                                                    // Table2 starts with a Detail object.
+                                                    json = JsonConvert.SerializeObject(obj1).Replace(@"\", "").Replace(@"""Table2"":""[{""Detail", @"""Table2"":[{""Detail"); string substring = json.Substring(json.Length - 3, 3); substring = substring.Replace("\"", ""); json = json.Remove(json.Length - 3, 3) + substring;
+
+
+                                                }
+                                            }
+                                        }
+                                        // This response is replaced in finally, so its body is
+                                        // never sent.
+                                        httpResponse = request.CreateResponse(HttpStatusCode.OK, "Success");
+                                    }
+                                    else if (!validateSpecialchar)
+                                    {
+                                        respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.BadRequest));
+                                        respReason = "special characters found in respose body.";
+                                    }
+                                    else
+                                    {
+                                        respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.BadRequest));
+                                        respReason = "Signature verification failed for response body.";
+                                    }
+                                }
+                                else
+                                {
+                                    respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.BadRequest));
+                                    respReason = "Response XML is null.";
+                                }
+                            }
+                            else
+                            {
+                                respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.InternalServerError));
+                                respReason = "Internal Server error";
+                            }
+                        }
+                        else
+                        {
+                            respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.NotFound));
+                            respReason = "ICD2.5 is not working.";
+                        }
+                    }
+                    else
+                    {
+                        respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.BadRequest));
+                        respReason = "Request is empty";
+                    }
+                }
+
+            }
+            catch (Exception exp)
+            {
+                respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.InternalServerError));
+                respReason = "Internal Server Error";
+                if (LogTrace == "TRUE")
+                {
+                    objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "ReRespTagDetail", "RequestTagDetail", "Entered into catch block: " + Convert.ToString(exp.Message));
+                }
+            }
+            finally
+            {
+                // Builds a DataSet with the code and reason, but ds is never returned; the caller
+                // only sees json.
+                dt.Columns.Add("ResponseCode");
+                dt.Columns.Add("Result");
+                DataRow dr = dt.NewRow();
+                dr["ResponseCode"] = respCode;
+                dr["Result"] = respReason;
+                dt.Rows.Add(dr);
+                ds.Tables.Add(dt);
+                if (dtError != null && dtError.Rows.Count > 0)
+                    ds.Tables.Add(dtError);
+                // Always HTTP 200 with json as body, even after an error, when json is still
+                // empty.
+                httpResponse = request.CreateResponse(HttpStatusCode.OK, "Success");
+                httpResponse.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            }
+            return httpResponse;
+        }
+
+
+        /// <summary>
+        /// Same flow as RequestTagDetails, but icd is empty so only the "ICD2.5 is not working"
+        /// branch runs and nothing is sent; the built response is discarded since the method
+        /// returns void.
+        /// </summary>
+        public void GetTagDetails(string VRN)
+        {
+            HttpResponseMessage httpResponse = null;
+            string RequestData = string.Empty;
+            string jsonString = string.Empty;
+            string ResponseData = string.Empty;
+            string respCode = string.Empty;
+            string respReason = string.Empty;
+            string ReqVRN = string.Empty;
+            string json = "";
+            string Year = System.DateTime.Now.Year.ToString();
+            string Month = System.DateTime.Now.ToString("MMM");
+            string Date = System.DateTime.Now.Day.ToString();
+
+            RequestEntity reqEnt = new RequestEntity();
+
+            ReqTagDetails ReqObj = new ReqTagDetails();
+            RespTagDetails res = new RespTagDetails();
+            Head hd = new Head();
+            Txn txn = new Txn();
+            TxnVehicle txnV = new TxnVehicle();
+            ReqRespTagDetails.Models.XmlResp.RespTagDetails respTag = new ReqRespTagDetails.Models.XmlResp.RespTagDetails();
+            ReqRespDBModels check = new ReqRespDBModels();
+            RespErrorModels respcodereasonag = new RespErrorModels();
+            DataTable dt = new DataTable();
+            DataTable dtError = new DataTable();
+            DataSet ds = new DataSet();
+            DataTable dtReqResData = new DataTable();
+
+            try
+            {
+
+                // Request is null when this is called outside a Web API request; then nothing runs
+                // and finally throws on Request.CreateResponse.
+                if (Request != null)
+                {
+                    if (!string.IsNullOrEmpty(VRN))
+                    {
+                        string icd = "";
+                        reqEnt.VehRegNo = VRN;
+                        if (icd.ToLower() == "true")
+                        {
+                            DataSet dtRequestDetails = commonDB.Get_Xml_Data(reqEnt);
+                            if (dtRequestDetails.Tables[0].Rows.Count != 0)
+                            {
+                                dtReqResData = dtRequestDetails.Tables[0];
+                                if (dtReqResData != null && dtReqResData.Rows.Count > 0)
+                                {
+                                    hd.ver = Convert.ToString(dtReqResData.Rows[0]["H_VER"]);
+                                    hd.ts = Convert.ToString(dtReqResData.Rows[0]["TXN_TS"]);
+                                    hd.orgId = Convert.ToString(dtReqResData.Rows[0]["ORG_ID"]);
+                                    hd.msgId = Convert.ToString(dtReqResData.Rows[0]["MDGID"]);
+                                    txn.id = Convert.ToString(dtReqResData.Rows[0]["TXN_ID"]);
+                                    txn.note = Convert.ToString(dtReqResData.Rows[0]["NOTE"]);
+                                    txn.refId = Convert.ToString(dtReqResData.Rows[0]["REFID"]);
+                                    txn.refUrl = Convert.ToString(dtReqResData.Rows[0]["REFURL"]);
+                                    txn.ts = Convert.ToString(dtReqResData.Rows[0]["TXN_TS"]);
+                                    txn.type = Convert.ToString(dtReqResData.Rows[0]["TYPE"]);
+                                    txn.orgTxnId = Convert.ToString(dtReqResData.Rows[0]["ORG_TXNID"]);
+                                    txnV.TID = Convert.ToString(dtReqResData.Rows[0]["TID"]);
+                                    txnV.vehicleRegNo = Convert.ToString(dtReqResData.Rows[0]["VEHICLEREGNO"]);
+                                    txnV.tagId = Convert.ToString(dtReqResData.Rows[0]["TAGID"]);
+
+
+                                }
+
+                                ReqObj.Head = hd;
+                                ReqObj.Txn = txn;
+                                ReqObj.Txn.Vehicle = txnV;
+                                CreateXML createxml = new CreateXML();
+                                jsonString = createxml.CreatedXML(ReqObj);
+
+                                ResponseData = Objsend.SendRequest(jsonString);
+
+
+
+                                StringReader theReader = new StringReader(ResponseData);
+                                DataSet theDataSet = new DataSet();
+
+                                theDataSet.ReadXml(theReader);
+
+                                if (theDataSet != null)
+                                {
+                                    string Tagid_ = "";
+                                    string TagStatus_ = "";
+
+                                    string RegNumber_ = "";
+                                    string Tid = "";
+
+                                    string Code_ = "";
+                                    string Reason = "";
+
+                                    if (theDataSet.Tables["Detail"].Rows.Count > 0)
+                                    {
+                                        DataTable dtDetail = theDataSet.Tables["Detail"];
+
+                                        if (dtDetail.Rows.Count > 0)
+                                        {
+
+
+                                            for (int x = 0; x < dtDetail.Rows.Count; x++)
+                                            {
+                                                string key = dtDetail.Rows[x][0].ToString();
+                                                string value = dtDetail.Rows[x][1].ToString();
+
+                                                switch (key)
+                                                {
+                                                    case "TAGID":
+                                                        Tagid_ = value;
+                                                        break;
+
+
+                                                    case "REGNUMBER":
+                                                        RegNumber_ = value;
+                                                        break;
+
+                                                    case "TID":
+                                                        Tid = value;
+                                                        break;
+
+                                                    case "TAGSTATUS":
+                                                        TagStatus_ = value;
+                                                        break;
+
+                                                    case "EXCCODE":
+                                                        Reason = value;
+                                                        break;
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+
+                                if (!string.IsNullOrEmpty(ResponseData))
+                                {
+                                    bool validateSpecialchar = ValidateValue(ResponseData);
+                                    bool istamper = VerifyXmlFile(ResponseData, Certificatename);
+
+                                    if (validateSpecialchar && istamper)
+                                    {
+
+                                        bool isValid;
+                                        string message;
+                                        isValid = ValidateXML(ResponseData, out message);
+                                        bool isSchemaValid = true;
+
+                                        using (StringReader reader = new StringReader(ResponseData))
+                                        {
+                                            // Create an instance of the XmlSerializer specifying the type.
+                                            XmlSerializer serializer = new XmlSerializer(typeof(ReqRespTagDetails.Models.XmlResp.RespTagDetails));
+
+                                            // Use the Deserialize method to restore the object's state.
+                                            respTag = (ReqRespTagDetails.Models.XmlResp.RespTagDetails)serializer.Deserialize(reader);
+                                        }
+
+                                        string requestFile = FileSavePath + "\\" + Year + "\\" + Month + "\\" + Date + "\\" + hd.msgId + "Request.xml";
+                                        string responseFile = FileSavePath + "\\" + Year + "\\" + Month + "\\" + Date + "\\" + hd.msgId + "Response.xml";
+
+
+                                        int result_ = commonDB.SaveRequestRespose(respTag, requestFile, responseFile);
+
+
+                                        respCode = respTag.Txn.Resp.RespCode;
+                                        respReason = respTag.Txn.Resp.Result;
+
+                                        if (respTag.Txn.Resp.Vehicle != null)
+                                        {
+                                            string json1 = JsonConvert.SerializeObject(respTag.Txn.Resp.Vehicle.VehicleDetails).ToString().Replace(@"\", "");
+
+                                            if (respTag.Txn.Resp.Vehicle != null)
+                                            {
+                                                if (respTag.Txn.Resp.Vehicle.VehicleDetails != null)
+                                                {
+                                                    JObject obj = new JObject
+                                                    {
+                                                        new JProperty("ResponseCode",respCode),
+                                                        new JProperty("Result",respReason),
+                                                    };
+                                                    JArray ar = new JArray();
+                                                    ar.Add(obj);
+                                                    obj1 = new JObject
+                                                    {
+                                                        new JProperty("Table1",ar),
+                                                        new JProperty("Table2",JsonConvert.SerializeObject(respTag.Txn.Resp.Vehicle.VehicleDetails))
+                                                    };
+
+                                                    json = JsonConvert.SerializeObject(obj1).Replace(@"\", "").Replace(@"""Table2"":""[{""Detail", @"""Table2"":[{""Detail"); string substring = json.Substring(json.Length - 3, 3); substring = substring.Replace("\"", ""); json = json.Remove(json.Length - 3, 3) + substring;
+
+
+                                                }
+                                            }
+                                        }
+                                        httpResponse = Request.CreateResponse(HttpStatusCode.OK, "Success");
+                                    }
+                                    else if (!validateSpecialchar)
+                                    {
+                                        respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.BadRequest));
+                                        respReason = "special characters found in respose body.";
+                                    }
+                                    else
+                                    {
+                                        respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.BadRequest));
+                                        respReason = "Signature verification failed for response body.";
+                                    }
+                                }
+                                else
+                                {
+                                    respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.BadRequest));
+                                    respReason = "Response XML is null.";
+                                }
+                            }
+                            else
+                            {
+                                respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.InternalServerError));
+                                respReason = "Internal Server error";
+                            }
+                        }
+                        else
+                        {
+                            respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.NotFound));
+                            respReason = "ICD2.5 is not working.";
+                        }
+                    }
+                    else
+                    {
+                        respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.BadRequest));
+                        respReason = "Request is empty";
+                    }
+                }
+
+            }
+            catch (Exception exp)
+            {
+                respCode = Convert.ToString(Convert.ToInt32(HttpStatusCode.InternalServerError));
+                respReason = "Internal Server Error";
+                if (LogTrace == "TRUE")
+                {
+                    objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "ReRespTagDetail", "RequestTagDetail", "Entered into catch block: " + Convert.ToString(exp.Message));
+                }
+            }
+            finally
+            {
+                dt.Columns.Add("ResponseCode");
+                dt.Columns.Add("Result");
+                DataRow dr = dt.NewRow();
+                dr["ResponseCode"] = respCode;
+                dr["Result"] = respReason;
+                dt.Rows.Add(dr);
+                ds.Tables.Add(dt);
+                if (dtError != null && dtError.Rows.Count > 0)
+                    ds.Tables.Add(dtError);
+                httpResponse = Request.CreateResponse(HttpStatusCode.OK, "Success");
+                httpResponse.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            }
+        }
+        /// <summary>
+        /// Returns null for the JSON text "null"; invalid JSON throws to the caller's catch.
+        /// </summary>
+        public RequestEntity getValuesFromJson(string jsonRequest)
+        {
+            RequestEntity reqModel = JsonConvert.DeserializeObject<RequestEntity>(jsonRequest);
+            return reqModel;
+        }
+        /// <summary>
+        /// Returns true only when none of the configured '|' separated strings occur in the reply;
+        /// any parse error counts as invalid.
+        /// </summary>
+        public bool ValidateValue(string xmlResponse)
+        {
+            try
+            {
+
+                XmlDocument xDoc = new XmlDocument();
+                xDoc.LoadXml(xmlResponse);
+                XmlNode node = xDoc.DocumentElement;
+                // Case-insensitive text match on the whole reply, not on element names: the last
+                // child of the root is removed as the signature so its base64 text is not scanned.
+                // If the word appears elsewhere, the real last child is removed instead.
+                if (xmlResponse.ToLower().Contains("signature"))
+                {
+                    node.RemoveChild(node.LastChild);
+                }
+
+                string xmlData = xDoc.OuterXml;
+                // Empty entries, such as from "a||b" or a trailing '|', are skipped so they don't
+                // match every reply.
+                string[] splVal = Specialchar.Split('|');
+                foreach (string str in splVal)
+                {
+                    if (str != "")
+                    {
+                        if (xmlData.Contains(str))
+                        {
+                            return false;
+                        }
+                    }
+                }
+                return true;
+            }
+            catch (Exception exp)
+            {
+                if (LogTrace == "TRUE")
+                {
+                    objLogtrace.WriteApplicationLog("ReqRespTagDetails", "ReqRespTagDetailsController", "ValidateValue", Convert.ToString(exp));
+                }
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// All schema errors are collected but only the last message is kept; a missing XSD file or
+        /// invalid XML is reported through errorMessage.
+        /// </summary>
+        private bool ValidateXML(string xmlinput, out string errorMessage)
+        {
+            bool schemaValidation = true;
+            string sError = "";
+            try
+            {
+                XmlSchemaSet schemas = new XmlSchemaSet();
+                string ScemaPath_ = AppDomain.CurrentDomain.BaseDirectory + "XSD\\XMLSchema0.xsd";
+                // Only elements in this target namespace are validated against the schema.
+                schemas.Add("http://npci.org/etc/schema/", ScemaPath_);
+                XDocument doc = XDocument.Parse(xmlinput);
+                // Validation keeps going after an error, so schemaValidation ends false if any
+                // error was raised.
+                doc.Validate(schemas, (s, e) =>
+                {
+                    sError = e.Message;
+                    schemaValidation = false;
+                });
+                errorMessage = sError;
+            }
+            catch (Exception exp)
+            {
+                schemaValidation = false;
+                errorMessage = "XML Schema Validation : " + Convert.ToString(exp.Message);
+                if (LogTrace == "TRUE")
+                {
+                    objLogtrace.WriteApplicationLog("ReqRespTagDetails", "ReqRespTagDetailsController", "ValidateXML", errorMessage);
+                }
+            }
+            return schemaValidation;
+        }
+
+        /// <summary>
+        /// Returns false on any failure, including a missing certificate file, no signature, or
+        /// several signatures.
+        /// </summary>
+        public bool VerifyXmlFile(string InputXML, string CertificateName)
+        {
+
+            try
+            {
+
+                string hash256 = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
+                // Registers the RSA-SHA256 signature method URI with CryptoConfig; SignedXml on
+                // .NET Framework 4.6.1 needs this to check such signatures. It runs on every call
+                // and sets the same entry again.
+                CryptoConfig.AddAlgorithm(typeof(ReqRespTagDetailsAPI.XmlFileProcess.RSAPKCS1SHA256SignatureDescription),
+                                          hash256);
+                X509Certificate2 cert = new X509Certificate2(SSLCertificatePath + "\\" + CertificateName);
+
+                // The cast throws if the certificate's key is not RSA; the catch turns that into
+                // false.
+                RSACryptoServiceProvider val = (RSACryptoServiceProvider)cert.PublicKey.Key;
+
+                // Whitespace must be kept, because the signed digest covers the exact text and
+                // reformatting breaks verification.
+                XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
+                doc.LoadXml(InputXML);
+                bool flag = this.VerifyXml(doc, val);
+
+                return flag;
+            }
+            catch (Exception exp)
+            {
+                if (LogTrace == "TRUE")
+                {
+                    objLogtrace.WriteApplicationLog("ReqRespTagDetails", "ReqRespTagDetailsController", "VerifyXmlFile", Convert.ToString(exp));
+                }
+                return false;
+            }
+        }
+
+        private bool VerifyXml(XmlDocument Doc, RSA key)
+        {
+            // Check arguments.
+            if (Doc == null)
+                throw new ArgumentException("Doc");
+            if (key == null)
+                throw new ArgumentException("Key");
+            SignedXml signedXml = new SignedXml(Doc);
+            // Matches any element whose name is exactly "Signature" anywhere in the document;
+            // exactly one is allowed.
+            XmlNodeList nodeList = Doc.GetElementsByTagName("Signature");
+            if (nodeList.Count <= 0)
+            {
+
+                throw new CryptographicException("Verification failed: No Signature was found in the document.");
+            }
+
+            if (nodeList.Count >= 2)
+            {
+
+                throw new CryptographicException("Verification failed: More that one signature was found for the document.");
+
+            }
+            signedXml.LoadXml((XmlElement)nodeList[0]);
+            // Check the signature and return the result.
+            return signedXml.CheckSignature(key);
+
+        }
+        /// <summary>
+        /// Appends FileData as a line to ApplicationName\Year\Mon\Day\FileName.xml, creating
+        /// folders and file as needed; errors are only logged.
+        /// </summary>
+        public void Writexmfile(string ApplicationName, string FileName, string FileData)
+        {
+            FileStream objNewFileStream = null;
+            StreamWriter objStreamWriter = null;
+            try
+            {
+                string Year = System.DateTime.Now.Year.ToString();
+                string Month = System.DateTime.Now.ToString("MMM");
+                string Date = System.DateTime.Now.Day.ToString();
+                string directory = ApplicationName + "\\" + Year + "\\" + Month + "\\" + Date;
+                string fileName = directory + "\\" + FileName + ".xml";
+                if (!Directory.Exists(directory))
+                {
+                    Directory.CreateDirectory(directory);
+                }
+                // Both modes open with FileShare.ReadWrite so several requests can have the same
+                // file open; the static lock then orders their writes.
+                if (!File.Exists(fileName))
+                    objNewFileStream = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
+                else
+                {
+                    objNewFileStream = new FileStream(fileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                }
+                objStreamWriter = new StreamWriter(objNewFileStream);
+                // The lock covers only the write call, not the open or the close.
+                lock (objlck2)
+                {
+                    objStreamWriter.WriteLine(FileData);
+                }
+
+            }
+            catch (Exception exp)
+            {
+                if (LogTrace == "TRUE")
+                {
+                    objLogtrace.WriteApplicationLog("ReqRespTagDetails", "ReqRespTagDetailsController", "Writexmfile", Convert.ToString(exp));
+                }
+            }
+            finally
+            {
+                if (objStreamWriter != null)
+                    objStreamWriter.Close();
+                if (objNewFileStream != null)
+                    objNewFileStream.Close();
+            }
+        }
+
+
+
+
+        // GET api/<controller>
+        public IEnumerable<string> Get()
+        {
+            return new string[] { "value1", "value2" };
+        }
+
+        // GET api/<controller>/5
+        public string Get(int id)
+        {
+            return "value";
+        }
+
+        // PUT api/<controller>/5
+        public void Put(int id, [FromBody]string value)
+        {
+        }
+
+        // DELETE api/<controller>/5
+        public void Delete(int id)
+        {
+        }
+    }
+}
