@@ -127,7 +127,7 @@ namespace ReqRespTagDetails.Controllers
             ReqTagDetails ReqObj = new ReqTagDetails();
             RespTagDetails res = new RespTagDetails();
             Head hd = new Head();
-            Txn txn = new Txn();
+            ReqRespTagDetails.Models.XmlReq.Txn txn = new ReqRespTagDetails.Models.XmlReq.Txn();
             TxnVehicle txnV = new TxnVehicle();
             ReqRespTagDetails.Models.XmlResp.RespTagDetails respTag = new ReqRespTagDetails.Models.XmlResp.RespTagDetails();
             ReqRespDBModels check = new ReqRespDBModels();
@@ -296,10 +296,12 @@ namespace ReqRespTagDetails.Controllers
                                         }
 
                                         // Example: root D:\logs, 5 March 2024 and msgId M1 give
-                                        // D:\logs\2024\Mar\5\M1Request.xml; no file is written
-                                        // here, only the path passed on.
+                                        // D:\logs\2024\Mar\5\M1Request.xml; Writexmfile writes the
+                                        // request and the reply to these two paths.
                                         string requestFile = FileSavePath + "\\" + Year + "\\" + Month + "\\" + Date + "\\" + hd.msgId + "Request.xml";
                                         string responseFile = FileSavePath + "\\" + Year + "\\" + Month + "\\" + Date + "\\" + hd.msgId + "Response.xml";
+                                        Writexmfile(FileSavePath, hd.msgId + "Request", jsonString);
+                                        Writexmfile(FileSavePath, hd.msgId + "Response", ResponseData);
 
 
                                         // The exchange is stored before the response code is read,
@@ -444,7 +446,7 @@ namespace ReqRespTagDetails.Controllers
             ReqTagDetails ReqObj = new ReqTagDetails();
             RespTagDetails res = new RespTagDetails();
             Head hd = new Head();
-            Txn txn = new Txn();
+            ReqRespTagDetails.Models.XmlReq.Txn txn = new ReqRespTagDetails.Models.XmlReq.Txn();
             TxnVehicle txnV = new TxnVehicle();
             ReqRespTagDetails.Models.XmlResp.RespTagDetails respTag = new ReqRespTagDetails.Models.XmlResp.RespTagDetails();
             ReqRespDBModels check = new ReqRespDBModels();

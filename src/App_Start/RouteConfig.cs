@@ -1,0 +1,22 @@
+using System.Web.Mvc;
+using System.Web.Routing;
+
+namespace ReqRespTagDetails
+{
+    public class RouteConfig
+    {
+        /// <summary>
+        /// Maps {controller}/{action}/{id}, Home/Index by default.
+        /// </summary>
+        public static void RegisterRoutes(RouteCollection routes)
+        {
+            routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+
+            routes.MapRoute(
+                name: "Default",
+                url: "{controller}/{action}/{id}",
+                defaults: new { controller = "Home", action = "Index", id = UrlParameter.Optional }
+            );
+        }
+    }
+}
