@@ -96,59 +96,46 @@ namespace System.Data.OracleClient
         public OracleParameterCollection Parameters { get; } = new OracleParameterCollection();
 
         /// <summary>
-        /// Builds the MySqlConnector command; a Cursor output is left out, since MariaDB hands the rows back as a result set.
+        /// Runs the call on a MySqlConnector command with these parameters, then reads the outputs back. A Cursor
+        /// output is left out, since MariaDB hands the rows back as a result set.
         /// </summary>
-        internal MySqlCommand Build(List<KeyValuePair<OracleParameter, MySqlParameter>> outputs)
+        internal T Execute<T>(Func<MySqlCommand, T> call)
         {
-            MySqlCommand command = new MySqlCommand(CommandText, Connection.Inner, Transaction == null ? null : Transaction.Inner)
+            List<KeyValuePair<OracleParameter, MySqlParameter>> outputs = new List<KeyValuePair<OracleParameter, MySqlParameter>>();
+            using (MySqlCommand command = new MySqlCommand(CommandText, Connection.Inner, Transaction == null ? null : Transaction.Inner))
             {
-                CommandType = CommandType,
-                CommandTimeout = CommandTimeout
-            };
-            foreach (OracleParameter parameter in Parameters.Items)
-            {
-                if (parameter.OracleType == OracleType.Cursor)
+                command.CommandType = CommandType;
+                command.CommandTimeout = CommandTimeout;
+                foreach (OracleParameter parameter in Parameters.Items)
                 {
-                    continue;
+                    if (parameter.OracleType == OracleType.Cursor)
+                    {
+                        continue;
+                    }
+                    MySqlParameter inner = command.Parameters.AddWithValue(parameter.ParameterName, parameter.Value ?? DBNull.Value);
+                    inner.Direction = parameter.Direction;
+                    if (parameter.Direction != ParameterDirection.Input)
+                    {
+                        outputs.Add(new KeyValuePair<OracleParameter, MySqlParameter>(parameter, inner));
+                    }
                 }
-                MySqlParameter inner = command.Parameters.AddWithValue(parameter.ParameterName, parameter.Value ?? DBNull.Value);
-                inner.Direction = parameter.Direction;
-                if (parameter.Direction != ParameterDirection.Input)
+                T result = call(command);
+                foreach (KeyValuePair<OracleParameter, MySqlParameter> output in outputs)
                 {
-                    outputs.Add(new KeyValuePair<OracleParameter, MySqlParameter>(parameter, inner));
+                    output.Key.Value = output.Value.Value;
                 }
-            }
-            return command;
-        }
-
-        internal static void ReadBack(List<KeyValuePair<OracleParameter, MySqlParameter>> outputs)
-        {
-            foreach (KeyValuePair<OracleParameter, MySqlParameter> output in outputs)
-            {
-                output.Key.Value = output.Value.Value;
+                return result;
             }
         }
 
         public int ExecuteNonQuery()
         {
-            List<KeyValuePair<OracleParameter, MySqlParameter>> outputs = new List<KeyValuePair<OracleParameter, MySqlParameter>>();
-            using (MySqlCommand command = Build(outputs))
-            {
-                int rows = command.ExecuteNonQuery();
-                ReadBack(outputs);
-                return rows;
-            }
+            return Execute(command => command.ExecuteNonQuery());
         }
 
         public object ExecuteScalar()
         {
-            List<KeyValuePair<OracleParameter, MySqlParameter>> outputs = new List<KeyValuePair<OracleParameter, MySqlParameter>>();
-            using (MySqlCommand command = Build(outputs))
-            {
-                object value = command.ExecuteScalar();
-                ReadBack(outputs);
-                return value;
-            }
+            return Execute(command => command.ExecuteScalar());
         }
 
         public void Dispose()
@@ -167,13 +154,7 @@ namespace System.Data.OracleClient
 
         public int Fill(DataSet dataSet)
         {
-            List<KeyValuePair<OracleParameter, MySqlParameter>> outputs = new List<KeyValuePair<OracleParameter, MySqlParameter>>();
-            using (MySqlCommand command = selectCommand.Build(outputs))
-            {
-                int rows = new MySqlDataAdapter(command).Fill(dataSet);
-                OracleCommand.ReadBack(outputs);
-                return rows;
-            }
+            return selectCommand.Execute(command => new MySqlDataAdapter(command).Fill(dataSet));
         }
     }
 }
