@@ -8,10 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http.Description;
-using Xunit;
-
-// Mono's settings are not safe to read from several threads at first.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ReqRespTagDetails.Tests
 {
