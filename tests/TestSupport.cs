@@ -49,7 +49,7 @@ namespace ReqRespTagDetails.Tests
         }
 
         /// <summary>
-        /// CommonDBConnection in an application domain set up as ASP.NET sets up the web application's: its base folder
+        /// The project's code in an application domain set up as ASP.NET sets up the web application's: its base folder
         /// ends with a separator, which GetQuery's path needs, and its settings come from the given file.
         /// </summary>
         public static WebDomain InWebDomain(string configurationFile)
@@ -90,10 +90,10 @@ namespace ReqRespTagDetails.Tests
             return msgId;
         }
     }
-}
 
-namespace ReqRespTagDetails.Tests
-{
+    /// <summary>
+    /// The project's calls that need a domain of their own: see TestSupport.InWebDomain.
+    /// </summary>
     public class WebDomain : MarshalByRefObject
     {
         public string ExecuteConfigValue(string configdesc)
