@@ -10,7 +10,7 @@ using Xunit;
 namespace ReqRespTagDetails.Tests
 {
     /// <summary>
-    /// The controller's checks of a reply, on replies that the partner's stand-in signed.
+    /// The controller's checks of a reply, on replies that the partner's stand-in signed, and its timer.
     /// </summary>
     public class ReplyCheckTests
     {
@@ -32,6 +32,18 @@ namespace ReqRespTagDetails.Tests
                 }
             };
             return new SendReqRespTagDetails().SendRequest(new CreateXML().CreatedXML(request));
+        }
+
+        [Fact]
+        public void Dispose_StopsTheControllersTimer()
+        {
+            ReqRespTagDetailsController disposed = new ReqRespTagDetailsController();
+            System.Timers.Timer timer = (System.Timers.Timer)typeof(ReqRespTagDetailsController)
+                .GetField("tmrConnection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(disposed);
+
+            disposed.Dispose();
+
+            Assert.False(timer.Enabled);
         }
 
         [Fact]

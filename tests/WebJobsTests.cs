@@ -77,16 +77,33 @@ namespace ReqRespTagDetails.Tests
         }
 
         [Fact]
-        public void TagDetails_EmptyBodyOrUnknownTag_AnswersAnEmptyBodyAndStoresNothing()
+        public void TagDetails_EmptyBodyOrUnknownTag_AnswersTheCodeAndReasonAndStoresNothing()
         {
             long before = StoredExchanges();
-            foreach (string json in new[] { "", "{\"TagId\":\"UNKNOWN-TAG\",\"TID\":\"UNKNOWN-TID\",\"VehRegNo\":\"UNKNOWN-REG\"}" })
+            foreach (string[] call in new[] { new[] { "", "400", "Request is empty" },
+                new[] { "{\"TagId\":\"UNKNOWN-TAG\",\"TID\":\"UNKNOWN-TID\",\"VehRegNo\":\"UNKNOWN-REG\"}", "500", "Internal Server error" } })
             {
-                HttpResponseMessage response = Send(HttpMethod.Post, "api/ReqRespTagDetails", json);
+                HttpResponseMessage response = Send(HttpMethod.Post, "api/ReqRespTagDetails", call[0]);
                 Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-                Assert.Equal("", response.Content.ReadAsStringAsync().Result);
+                JObject body = JObject.Parse(response.Content.ReadAsStringAsync().Result);
+                Assert.Equal(call[1], (string)body["Table1"][0]["ResponseCode"]);
+                Assert.Equal(call[2], (string)body["Table1"][0]["Result"]);
             }
             Assert.Equal(before, StoredExchanges());
+        }
+
+        [Fact]
+        public void TagDetails_VehicleThePartnerDoesNotKnow_AnswersItsCodeAndStoresTheExchange()
+        {
+            string msgId = TestSupport.InsertRequestRow("TESTTAG-NONE", "TESTREG-NONE", "TESTTID-NONE");
+
+            HttpResponseMessage response = Send(HttpMethod.Post, "api/ReqRespTagDetails",
+                "{\"TagId\":\"TESTTAG-NONE\",\"TID\":\"TESTTID-NONE\",\"VehRegNo\":\"TESTREG-NONE\"}");
+
+            JObject body = JObject.Parse(response.Content.ReadAsStringAsync().Result);
+            Assert.Equal("101", (string)body["Table1"][0]["ResponseCode"]);
+            Assert.Equal("FAILURE", (string)body["Table1"][0]["Result"]);
+            Assert.Equal("101", (string)TestSupport.Sql("SELECT RESP_CODE FROM tagdetails.TAG_DETAILS_RESP WHERE MSG_ID = @p0", msgId));
         }
 
         [Fact]

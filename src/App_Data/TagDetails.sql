@@ -65,7 +65,7 @@ BEGIN
         OR (p_veh_regno <> '' AND VEHICLEREGNO = p_veh_regno);
 END //
 
--- Stores one exchange and commits; p_out is 1 once the row is stored.
+-- Stores one exchange in the caller's transaction; p_out is 1 once the row is stored.
 CREATE OR REPLACE PROCEDURE PROC_INSERT_TAG_DETAILS(
     IN p_ver VARCHAR(10), IN p_ts VARCHAR(30), IN p_orgid VARCHAR(20), IN p_msgid VARCHAR(50),
     IN p_txn_ts VARCHAR(30), IN p_orgtxnid VARCHAR(50), IN p_tag_id VARCHAR(64), IN p_veh_reg_no VARCHAR(32),
@@ -80,7 +80,6 @@ BEGIN
     VALUES (p_ver, p_ts, p_orgid, p_msgid, p_txn_id, p_txn_ts, p_orgtxnid, p_tag_id, p_veh_reg_no, p_tid,
         p_veh_class, p_tag_status, p_exccode, p_comvehicle, p_reqs_timestamp, p_resp_code, p_resp_result,
         p_resp_time_stamp, p_req_xml_path, p_resp_xml_path);
-    COMMIT;
     SET p_out = 1;
 END //
 

@@ -35,8 +35,8 @@ namespace ReqRespTagDetails.Controllers
     public class ReqRespTagDetailsController : ApiController
     {
         /// <summary>
-        /// Built per instance, so every request starts its own timer that keeps firing every 10
-        /// seconds after the request ends.
+        /// Built per instance, so every request starts its own timer; it fires every 10 seconds
+        /// until Web API disposes the controller at the end of the request.
         /// </summary>
         private System.Timers.Timer tmrConnection;
 
@@ -77,6 +77,14 @@ namespace ReqRespTagDetails.Controllers
                 tmrConnection.Start();
             }
         }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && tmrConnection != null)
+            {
+                tmrConnection.Dispose();
+            }
+            base.Dispose(disposing);
+        }
         /// <summary>
         /// Stops the timer while the handler runs so ticks cannot overlap, then restarts it in
         /// finally even if the body throws.
@@ -99,9 +107,9 @@ namespace ReqRespTagDetails.Controllers
         }
 
         /// <summary>
-        /// The body is JSON deserialized into RequestEntity. The reply is always HTTP 200; on any
-        /// failure the body is an empty string and respCode/respReason only reach a DataSet that is
-        /// never returned.
+        /// The body is JSON deserialized into RequestEntity. The reply is always HTTP 200; without
+        /// vehicle details, such as on any failure, the body is the DataSet with respCode and
+        /// respReason.
         /// </summary>
         [HttpPost]
         public HttpResponseMessage RequestTagDetails(HttpRequestMessage request)
@@ -222,9 +230,8 @@ namespace ReqRespTagDetails.Controllers
                                     string Reason = "";
 
                                     // Tables["Detail"] is null when the reply has no Detail
-                                    // element, which throws here and makes the request fail with a
-                                    // 500 code.
-                                    if (theDataSet.Tables["Detail"].Rows.Count > 0)
+                                    // element, such as a reply without a vehicle.
+                                    if (theDataSet.Tables["Detail"] != null && theDataSet.Tables["Detail"].Rows.Count > 0)
                                     {
                                         DataTable dtDetail = theDataSet.Tables["Detail"];
 
@@ -334,17 +341,12 @@ namespace ReqRespTagDetails.Controllers
                                                     obj1 = new JObject
                                                     {
                                                         new JProperty("Table1",ar),
-                                                        new JProperty("Table2",JsonConvert.SerializeObject(respTag.Txn.Resp.Vehicle.VehicleDetails))
+                                                        new JProperty("Table2",JToken.FromObject(respTag.Txn.Resp.Vehicle.VehicleDetails))
                                                     };
 
-                                                    // Table2 is added as a JSON string, so it arrives
-                                                    // quoted and escaped. Removing every backslash
-                                                    // unescapes it, the first Replace drops the opening
-                                                    // quote, and the last three characters lose their
-                                                    // quotes to drop the closing one. Any backslash in a
-                                                    // data value is also lost, and the fix-up assumes
-                                                    // Table2 starts with a Detail object.
-                                                    json = JsonConvert.SerializeObject(obj1).Replace(@"\", "").Replace(@"""Table2"":""[{""Detail", @"""Table2"":[{""Detail"); string substring = json.Substring(json.Length - 3, 3); substring = substring.Replace("\"", ""); json = json.Remove(json.Length - 3, 3) + substring;
+                                                    // Table2 is added as JSON, not as a string, so its
+                                                    // values keep their escapes.
+                                                    json = JsonConvert.SerializeObject(obj1);
 
 
                                                 }
@@ -402,8 +404,7 @@ namespace ReqRespTagDetails.Controllers
             }
             finally
             {
-                // Builds a DataSet with the code and reason, but ds is never returned; the caller
-                // only sees json.
+                // Builds a DataSet with the code and reason, the body when json is still empty.
                 dt.Columns.Add("ResponseCode");
                 dt.Columns.Add("Result");
                 DataRow dr = dt.NewRow();
@@ -413,8 +414,9 @@ namespace ReqRespTagDetails.Controllers
                 ds.Tables.Add(dt);
                 if (dtError != null && dtError.Rows.Count > 0)
                     ds.Tables.Add(dtError);
-                // Always HTTP 200 with json as body, even after an error, when json is still
-                // empty.
+                // Always HTTP 200; after an error, the code and reason in the body tell of it.
+                if (json == "")
+                    json = commonDB.ConvertDataSetTojSonString(ds);
                 httpResponse = request.CreateResponse(HttpStatusCode.OK, "Success");
                 httpResponse.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
             }
@@ -519,7 +521,7 @@ namespace ReqRespTagDetails.Controllers
                                     string Code_ = "";
                                     string Reason = "";
 
-                                    if (theDataSet.Tables["Detail"].Rows.Count > 0)
+                                    if (theDataSet.Tables["Detail"] != null && theDataSet.Tables["Detail"].Rows.Count > 0)
                                     {
                                         DataTable dtDetail = theDataSet.Tables["Detail"];
 
@@ -610,10 +612,10 @@ namespace ReqRespTagDetails.Controllers
                                                     obj1 = new JObject
                                                     {
                                                         new JProperty("Table1",ar),
-                                                        new JProperty("Table2",JsonConvert.SerializeObject(respTag.Txn.Resp.Vehicle.VehicleDetails))
+                                                        new JProperty("Table2",JToken.FromObject(respTag.Txn.Resp.Vehicle.VehicleDetails))
                                                     };
 
-                                                    json = JsonConvert.SerializeObject(obj1).Replace(@"\", "").Replace(@"""Table2"":""[{""Detail", @"""Table2"":[{""Detail"); string substring = json.Substring(json.Length - 3, 3); substring = substring.Replace("\"", ""); json = json.Remove(json.Length - 3, 3) + substring;
+                                                    json = JsonConvert.SerializeObject(obj1);
 
 
                                                 }

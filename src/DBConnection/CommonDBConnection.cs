@@ -225,26 +225,27 @@ namespace ReqRespTagDetails.DBConnection
                         }
 
                     }
-                    objOracleCommand.Parameters.Add("p_reqs_timestamp", OracleType.VarChar).Value = resp.Head.Ts;
-                    objOracleCommand.Parameters.Add("p_resp_code", OracleType.VarChar).Value = resp.Txn.Resp.RespCode;
-                    objOracleCommand.Parameters.Add("p_resp_result", OracleType.VarChar).Value = resp.Txn.Resp.Result;
-                    // The DateTime is turned into text using the current culture's format.
-                    objOracleCommand.Parameters.Add("p_resp_time_stamp", OracleType.VarChar).Value = Convert.ToString(resp.Txn.Resp.Ts);
-
-                    objOracleCommand.Parameters.Add("p_req_xml_path", OracleType.VarChar).Value = xmlReq;
-                    objOracleCommand.Parameters.Add("p_resp_xml_path", OracleType.VarChar).Value =  xmlresp;
-                    objOracleCommand.Parameters.Add("p_txn_id", OracleType.VarChar).Value = resp.Txn.Id;
-
-                    objOracleCommand.Parameters.Add("p_out", OracleType.Number).Direction = System.Data.ParameterDirection.Output;
-                    objOracleConnection.Open();
-                    myTrans = objOracleConnection.BeginTransaction();
-                    objOracleCommand.Transaction = myTrans;
-
-                    objOracleCommand.ExecuteNonQuery();
-                    // Convert.ToString turns a null or DBNull output into an empty string.
-                    // Convert.ToInt32 rejects that, which leads to the catch and a return of 0.
-                    p_status = Convert.ToInt32(Convert.ToString(objOracleCommand.Parameters["p_out"].Value));
                 }
+                objOracleCommand.Parameters.Add("p_reqs_timestamp", OracleType.VarChar).Value = resp.Head.Ts;
+                objOracleCommand.Parameters.Add("p_resp_code", OracleType.VarChar).Value = resp.Txn.Resp.RespCode;
+                objOracleCommand.Parameters.Add("p_resp_result", OracleType.VarChar).Value = resp.Txn.Resp.Result;
+                // The DateTime is turned into text using the current culture's format.
+                objOracleCommand.Parameters.Add("p_resp_time_stamp", OracleType.VarChar).Value = Convert.ToString(resp.Txn.Resp.Ts);
+
+                objOracleCommand.Parameters.Add("p_req_xml_path", OracleType.VarChar).Value = xmlReq;
+                objOracleCommand.Parameters.Add("p_resp_xml_path", OracleType.VarChar).Value =  xmlresp;
+                objOracleCommand.Parameters.Add("p_txn_id", OracleType.VarChar).Value = resp.Txn.Id;
+
+                objOracleCommand.Parameters.Add("p_out", OracleType.Number).Direction = System.Data.ParameterDirection.Output;
+                objOracleConnection.Open();
+                myTrans = objOracleConnection.BeginTransaction();
+                objOracleCommand.Transaction = myTrans;
+
+                objOracleCommand.ExecuteNonQuery();
+                myTrans.Commit();
+                // Convert.ToString turns a null or DBNull output into an empty string.
+                // Convert.ToInt32 rejects that, which leads to the catch and a return of 0.
+                p_status = Convert.ToInt32(Convert.ToString(objOracleCommand.Parameters["p_out"].Value));
 
             }
             catch (Exception ex)
@@ -318,11 +319,12 @@ namespace ReqRespTagDetails.DBConnection
         /// <returns></returns>
         public string GetQuery(string ID)
         {
+            System.Xml.XmlTextReader reader = null;
             try
             {
                 // Query.xml is opened and scanned on every call; nothing is cached.
                 string xmlFilePath = AppDomain.CurrentDomain.BaseDirectory + "Query.xml";
-                System.Xml.XmlTextReader reader = new XmlTextReader(xmlFilePath);
+                reader = new XmlTextReader(xmlFilePath);
                 // With no resolver, DTDs and external entities referenced by the file are not
                 // fetched.
                 reader.XmlResolver = null;
@@ -362,13 +364,16 @@ namespace ReqRespTagDetails.DBConnection
                             break;
                     }
                 }
-                reader.Close();
                 return query;
             }
             catch (Exception ex)
             {
                 objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "GetQuery", "Entered into catch block: " + Convert.ToString(ex.Message));
                 return "";
+            }
+            finally
+            {
+                if (reader != null) reader.Close();
             }
         }
 

@@ -52,6 +52,11 @@ namespace System.Data.OracleClient
         {
             Inner = inner;
         }
+
+        public void Commit()
+        {
+            Inner.Commit();
+        }
     }
 
     public sealed class OracleParameter
