@@ -30,7 +30,7 @@ namespace ReqRespTagDetails.Controllers
 {
     /// <summary>
     /// Web API creates a new controller per request, so every field below, including the timer and
-    /// obj1, exists once per request; only objlck2 is shared.
+    /// obj1, exists once per request; only objFileLock is shared.
     /// </summary>
     public class ReqRespTagDetailsController : ApiController
     {
@@ -50,7 +50,7 @@ namespace ReqRespTagDetails.Controllers
         /// Static so the lock in Writexmfile is shared by all controller instances, not only one
         /// request.
         /// </summary>
-        private static object objlck2 = new object();
+        private static object objFileLock = new object();
 
         CommonDBConnection commonDB = new CommonDBConnection();
         LOGS.ClsMaintainLog objLogtrace = new LOGS.ClsMaintainLog();
@@ -72,7 +72,7 @@ namespace ReqRespTagDetails.Controllers
                 tmrConnection = new System.Timers.Timer();
                 // Interval in milliseconds: 10000 fires every 10 seconds.
                 tmrConnection.Interval = 10000;
-                tmrConnection.Elapsed += new System.Timers.ElapsedEventHandler(tmrConnection_Elasped);
+                tmrConnection.Elapsed += new System.Timers.ElapsedEventHandler(tmrConnection_Elapsed);
                 tmrConnection.Enabled = true;
                 tmrConnection.Start();
             }
@@ -89,7 +89,7 @@ namespace ReqRespTagDetails.Controllers
         /// Stops the timer while the handler runs so ticks cannot overlap, then restarts it in
         /// finally even if the body throws.
         /// </summary>
-        private void tmrConnection_Elasped(object sender, System.Timers.ElapsedEventArgs e)
+        private void tmrConnection_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             tmrConnection.Enabled = false;
             tmrConnection.Stop();
@@ -116,7 +116,7 @@ namespace ReqRespTagDetails.Controllers
         {
             HttpResponseMessage httpResponse = null;
             string RequestData = string.Empty;
-            string jsonString = string.Empty;
+            string requestXml = string.Empty;
             string ResponseData = string.Empty;
             string respCode = string.Empty;
             string respReason = string.Empty;
@@ -139,7 +139,7 @@ namespace ReqRespTagDetails.Controllers
             TxnVehicle txnV = new TxnVehicle();
             ReqRespTagDetails.Models.XmlResp.RespTagDetails respTag = new ReqRespTagDetails.Models.XmlResp.RespTagDetails();
             ReqRespDBModels check = new ReqRespDBModels();
-            RespErrorModels respcodereasonag = new RespErrorModels();
+            RespErrorModels respError = new RespErrorModels();
             DataTable dt = new DataTable();
             DataTable dtError = new DataTable();
             DataSet ds = new DataSet();
@@ -167,14 +167,14 @@ namespace ReqRespTagDetails.Controllers
                         string icd = "true";
                         if (icd.ToLower() == "true")
                         {
-                            DataSet dtRequestDetails = commonDB.Get_Xml_Data(reqEnt);
+                            DataSet dsRequestDetails = commonDB.Get_Xml_Data(reqEnt);
                             // Tables[0] throws if Get_Xml_Data returns a DataSet with no tables;
                             // that reaches the catch as a 500 code.
-                            if (dtRequestDetails.Tables[0].Rows.Count != 0)
+                            if (dsRequestDetails.Tables[0].Rows.Count != 0)
                             {
                                 // Only the first row is used; any further rows returned for the
                                 // same entity are ignored.
-                                dtReqResData = dtRequestDetails.Tables[0];
+                                dtReqResData = dsRequestDetails.Tables[0];
                                 if (dtReqResData != null && dtReqResData.Rows.Count > 0)
                                 {
                                     hd.ver = Convert.ToString(dtReqResData.Rows[0]["H_VER"]);
@@ -202,11 +202,11 @@ namespace ReqRespTagDetails.Controllers
                                 // through ReqObj.Txn.
                                 ReqObj.Txn.Vehicle = txnV;
                                 CreateXML createxml = new CreateXML();
-                                jsonString = createxml.CreatedXML(ReqObj);
+                                requestXml = createxml.CreatedXML(ReqObj);
 
                                 // The request XML goes out before any reply checks; if the reply
                                 // later fails them, the request has still been sent.
-                                ResponseData = Objsend.SendRequest(jsonString);
+                                ResponseData = Objsend.SendRequest(requestXml);
 
 
 
@@ -307,7 +307,7 @@ namespace ReqRespTagDetails.Controllers
                                         // request and the reply to these two paths.
                                         string requestFile = FileSavePath + "\\" + Year + "\\" + Month + "\\" + Date + "\\" + hd.msgId + "Request.xml";
                                         string responseFile = FileSavePath + "\\" + Year + "\\" + Month + "\\" + Date + "\\" + hd.msgId + "Response.xml";
-                                        Writexmfile(FileSavePath, hd.msgId + "Request", jsonString);
+                                        Writexmfile(FileSavePath, hd.msgId + "Request", requestXml);
                                         Writexmfile(FileSavePath, hd.msgId + "Response", ResponseData);
 
 
@@ -433,7 +433,7 @@ namespace ReqRespTagDetails.Controllers
         {
             HttpResponseMessage httpResponse = null;
             string RequestData = string.Empty;
-            string jsonString = string.Empty;
+            string requestXml = string.Empty;
             string ResponseData = string.Empty;
             string respCode = string.Empty;
             string respReason = string.Empty;
@@ -452,7 +452,7 @@ namespace ReqRespTagDetails.Controllers
             TxnVehicle txnV = new TxnVehicle();
             ReqRespTagDetails.Models.XmlResp.RespTagDetails respTag = new ReqRespTagDetails.Models.XmlResp.RespTagDetails();
             ReqRespDBModels check = new ReqRespDBModels();
-            RespErrorModels respcodereasonag = new RespErrorModels();
+            RespErrorModels respError = new RespErrorModels();
             DataTable dt = new DataTable();
             DataTable dtError = new DataTable();
             DataSet ds = new DataSet();
@@ -471,10 +471,10 @@ namespace ReqRespTagDetails.Controllers
                         reqEnt.VehRegNo = VRN;
                         if (icd.ToLower() == "true")
                         {
-                            DataSet dtRequestDetails = commonDB.Get_Xml_Data(reqEnt);
-                            if (dtRequestDetails.Tables[0].Rows.Count != 0)
+                            DataSet dsRequestDetails = commonDB.Get_Xml_Data(reqEnt);
+                            if (dsRequestDetails.Tables[0].Rows.Count != 0)
                             {
-                                dtReqResData = dtRequestDetails.Tables[0];
+                                dtReqResData = dsRequestDetails.Tables[0];
                                 if (dtReqResData != null && dtReqResData.Rows.Count > 0)
                                 {
                                     hd.ver = Convert.ToString(dtReqResData.Rows[0]["H_VER"]);
@@ -499,9 +499,9 @@ namespace ReqRespTagDetails.Controllers
                                 ReqObj.Txn = txn;
                                 ReqObj.Txn.Vehicle = txnV;
                                 CreateXML createxml = new CreateXML();
-                                jsonString = createxml.CreatedXML(ReqObj);
+                                requestXml = createxml.CreatedXML(ReqObj);
 
-                                ResponseData = Objsend.SendRequest(jsonString);
+                                ResponseData = Objsend.SendRequest(requestXml);
 
 
 
@@ -749,9 +749,9 @@ namespace ReqRespTagDetails.Controllers
             try
             {
                 XmlSchemaSet schemas = new XmlSchemaSet();
-                string ScemaPath_ = AppDomain.CurrentDomain.BaseDirectory + "XSD\\XMLSchema0.xsd";
+                string SchemaPath_ = AppDomain.CurrentDomain.BaseDirectory + "XSD\\XMLSchema0.xsd";
                 // Only elements in this target namespace are validated against the schema.
-                schemas.Add("http://npci.org/etc/schema/", ScemaPath_);
+                schemas.Add("http://npci.org/etc/schema/", SchemaPath_);
                 XDocument doc = XDocument.Parse(xmlinput);
                 // Validation keeps going after an error, so schemaValidation ends false if any
                 // error was raised.
@@ -871,7 +871,7 @@ namespace ReqRespTagDetails.Controllers
                 }
                 objStreamWriter = new StreamWriter(objNewFileStream);
                 // The lock covers only the write call, not the open or the close.
-                lock (objlck2)
+                lock (objFileLock)
                 {
                     objStreamWriter.WriteLine(FileData);
                 }
