@@ -72,7 +72,7 @@ namespace ReqRespTagDetails.Controllers
                 tmrConnection = new System.Timers.Timer();
                 // Interval in milliseconds: 10000 fires every 10 seconds.
                 tmrConnection.Interval = 10000;
-                tmrConnection.Elapsed += new System.Timers.ElapsedEventHandler(tmrConnection_Elapsed);
+                tmrConnection.Elapsed += tmrConnection_Elapsed;
                 tmrConnection.Enabled = true;
                 tmrConnection.Start();
             }
@@ -137,7 +137,7 @@ namespace ReqRespTagDetails.Controllers
             Head hd = new Head();
             ReqRespTagDetails.Models.XmlReq.Txn txn = new ReqRespTagDetails.Models.XmlReq.Txn();
             TxnVehicle txnV = new TxnVehicle();
-            ReqRespTagDetails.Models.XmlResp.RespTagDetails respTag = new ReqRespTagDetails.Models.XmlResp.RespTagDetails();
+            RespTagDetails respTag = new RespTagDetails();
             ReqRespDBModels check = new ReqRespDBModels();
             RespErrorModels respError = new RespErrorModels();
             DataTable dt = new DataTable();
@@ -156,7 +156,7 @@ namespace ReqRespTagDetails.Controllers
                     Task<string> result = content.ReadAsStringAsync();
                     // Blocks on the async read; a body of only whitespace passes the empty check
                     // and fails in JSON parsing, landing in catch.
-                    RequestData = result.Result.ToString();
+                    RequestData = result.Result;
 
 
                     if (!string.IsNullOrEmpty(RequestData))
@@ -296,10 +296,10 @@ namespace ReqRespTagDetails.Controllers
                                         using (StringReader reader = new StringReader(ResponseData))
                                         {
                                             // Create an instance of the XmlSerializer specifying the type.
-                                            XmlSerializer serializer = new XmlSerializer(typeof(ReqRespTagDetails.Models.XmlResp.RespTagDetails));
+                                            XmlSerializer serializer = new XmlSerializer(typeof(RespTagDetails));
 
                                             // Use the Deserialize method to restore the object's state.
-                                            respTag = (ReqRespTagDetails.Models.XmlResp.RespTagDetails)serializer.Deserialize(reader);
+                                            respTag = (RespTagDetails)serializer.Deserialize(reader);
                                         }
 
                                         // Example: root D:\logs, 5 March 2024 and msgId M1 give
@@ -324,9 +324,6 @@ namespace ReqRespTagDetails.Controllers
 
                                         if (respTag.Txn.Resp.Vehicle != null)
                                         {
-                                            // json1 is not used further.
-                                            string json1 = JsonConvert.SerializeObject(respTag.Txn.Resp.Vehicle.VehicleDetails).ToString().Replace(@"\", "");
-
                                             if (respTag.Txn.Resp.Vehicle != null)
                                             {
                                                 if (respTag.Txn.Resp.Vehicle.VehicleDetails != null)
@@ -450,7 +447,7 @@ namespace ReqRespTagDetails.Controllers
             Head hd = new Head();
             ReqRespTagDetails.Models.XmlReq.Txn txn = new ReqRespTagDetails.Models.XmlReq.Txn();
             TxnVehicle txnV = new TxnVehicle();
-            ReqRespTagDetails.Models.XmlResp.RespTagDetails respTag = new ReqRespTagDetails.Models.XmlResp.RespTagDetails();
+            RespTagDetails respTag = new RespTagDetails();
             ReqRespDBModels check = new ReqRespDBModels();
             RespErrorModels respError = new RespErrorModels();
             DataTable dt = new DataTable();
@@ -578,10 +575,10 @@ namespace ReqRespTagDetails.Controllers
                                         using (StringReader reader = new StringReader(ResponseData))
                                         {
                                             // Create an instance of the XmlSerializer specifying the type.
-                                            XmlSerializer serializer = new XmlSerializer(typeof(ReqRespTagDetails.Models.XmlResp.RespTagDetails));
+                                            XmlSerializer serializer = new XmlSerializer(typeof(RespTagDetails));
 
                                             // Use the Deserialize method to restore the object's state.
-                                            respTag = (ReqRespTagDetails.Models.XmlResp.RespTagDetails)serializer.Deserialize(reader);
+                                            respTag = (RespTagDetails)serializer.Deserialize(reader);
                                         }
 
                                         string requestFile = FileSavePath + "\\" + Year + "\\" + Month + "\\" + Date + "\\" + hd.msgId + "Request.xml";
@@ -596,8 +593,6 @@ namespace ReqRespTagDetails.Controllers
 
                                         if (respTag.Txn.Resp.Vehicle != null)
                                         {
-                                            string json1 = JsonConvert.SerializeObject(respTag.Txn.Resp.Vehicle.VehicleDetails).ToString().Replace(@"\", "");
-
                                             if (respTag.Txn.Resp.Vehicle != null)
                                             {
                                                 if (respTag.Txn.Resp.Vehicle.VehicleDetails != null)
@@ -689,8 +684,7 @@ namespace ReqRespTagDetails.Controllers
         /// </summary>
         public RequestEntity getValuesFromJson(string jsonRequest)
         {
-            RequestEntity reqModel = JsonConvert.DeserializeObject<RequestEntity>(jsonRequest);
-            return reqModel;
+            return JsonConvert.DeserializeObject<RequestEntity>(jsonRequest);
         }
         /// <summary>
         /// Returns true only when none of the configured '|' separated strings occur in the reply;
@@ -800,9 +794,7 @@ namespace ReqRespTagDetails.Controllers
                 // reformatting breaks verification.
                 XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
                 doc.LoadXml(InputXML);
-                bool flag = this.VerifyXml(doc, val);
-
-                return flag;
+                return VerifyXml(doc, val);
             }
             catch (Exception exp)
             {

@@ -128,7 +128,7 @@ namespace ReqRespTagDetails.DBConnection
             {
                 // The failure is logged and the DataSet is still returned, empty or partly filled,
                 // never null.
-                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "Get_Xml_Data", "Entered into catch block: " + ex.Message.ToString());
+                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "Get_Xml_Data", "Entered into catch block: " + ex.Message);
             }
             finally
             {
@@ -187,7 +187,7 @@ namespace ReqRespTagDetails.DBConnection
                 {
                     foreach (TxnRespVehicleDetails tran in resp.Txn.Resp.Vehicle.VehicleDetails)
                     {
-                        foreach (ReqRespTagDetails.Models.XmlResp.Detail det in tran.Detail)
+                        foreach (Detail det in tran.Detail)
                         {
                             // Names are matched ignoring case. ISSUEDATE, BANKID and any unlisted
                             // name add no parameter. A null Name throws, and the save returns 0.
@@ -251,7 +251,7 @@ namespace ReqRespTagDetails.DBConnection
             catch (Exception ex)
             {
                 // Logged, then 0, so a 0 result also stands for any failure.
-                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "SaveRequestRespose", "Entered into catch block: " + ex.Message.ToString());
+                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "SaveRequestRespose", "Entered into catch block: " + ex.Message);
                 return 0;
             }
             finally
@@ -297,7 +297,7 @@ namespace ReqRespTagDetails.DBConnection
             }
             catch (Exception ex)
             {
-                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "ExecuteConfigValue", "Entered into catch block: " + ex.Message.ToString());
+                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "ExecuteConfigValue", "Entered into catch block: " + ex.Message);
                 return dt;
             }
             finally
