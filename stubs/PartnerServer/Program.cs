@@ -52,7 +52,7 @@ namespace PartnerServer
                     Console.WriteLine(ex.Message);
                     try
                     {
-                        context.Response.StatusCode = 400;
+                        context.Response.StatusCode = (int)HttpStatusCode.BadRequest;
                         context.Response.Close();
                     }
                     catch (Exception)
